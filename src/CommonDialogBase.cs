@@ -312,6 +312,15 @@ namespace DevExpress.Xpf.Dialogs {
         }
         public bool ReadOnlyChecked { get; set; }
         public bool ShowReadOnly { get; set; }
+        public string SafeFileName {
+            get { return OpenDialogController.SafeFileName; }
+        }
+        public string[] SafeFileNames {
+            get { return OpenDialogController.SafeFileNames; }
+        }
+        OpenFileDialogController OpenDialogController {
+            get { return (OpenFileDialogController)DialogController; }
+        }
 
         internal override FileDialogController CreateDialogController() {
             return new OpenFileDialogController();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using DevExpress.Dialogs.Core.Base.Controls.DialogFoldersViewerModel;
 using DevExpress.Dialogs.Core.Base.Helpers;
 using DevExpress.Dialogs.Core.Collections;
 using DevExpress.Dialogs.Core.Items;

@@ -9,7 +9,6 @@ using DevExpress.Dialogs.Core.Base.Helpers;
 using DevExpress.Dialogs.Core.Collections;
 using DevExpress.Dialogs.Core.ContextMenu;
 using DevExpress.Dialogs.Core.DragDrop;
-using DevExpress.Dialogs.Core.Helpers;
 using DevExpress.Dialogs.Core.Items;
 using DevExpress.Dialogs.Core.Localization;
 using DevExpress.Dialogs.Core.View;
@@ -194,8 +193,8 @@ namespace DevExpress.Xpf.Dialogs {
         /// other icon modes it uses default alignment without wrapping.
         /// </summary>
         void UpdateEditingColumnSetting() {
-            var mode = ShellModel.Return(x => x.ViewController.Mode, () => ViewMode.Details);
-            if(mode == ViewMode.Details || mode == ViewMode.List || mode == ViewMode.SmallIcons) {
+            var mode = ShellModel.Return(x => x.ViewController.Mode, () => ViewMode.DetailsView);
+            if(mode == ViewMode.DetailsView || mode == ViewMode.ListView || mode == ViewMode.DisplayingChild_SmallView) {
                 editingColumn.EditSettings.HorizontalContentAlignment = DevExpress.Xpf.Editors.Settings.EditSettingsHorizontalAlignment.Left;
                 (editingColumn.EditSettings as DevExpress.Xpf.Editors.Settings.TextEditSettings).Do(x => x.TextWrapping = TextWrapping.Wrap);
             } else {
@@ -211,7 +210,7 @@ namespace DevExpress.Xpf.Dialogs {
         void UpdateView() {
             if(DialogViewSelector == null) return;
             UnsubscribeViewEvents();
-            View = DialogViewSelector.SelectView(ShellModel.Return(x => x.ViewController.Mode, () => ViewMode.Details));
+            View = DialogViewSelector.SelectView(ShellModel.Return(x => x.ViewController.Mode, () => ViewMode.DetailsView));
             UpdateEditingColumnSetting();
             SubscribeViewEvents();
         }

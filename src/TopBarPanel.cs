@@ -6,7 +6,7 @@ namespace DevExpress.Xpf.Dialogs {
 	/// Top bar grid with six columns: four auto-sized, a fifth that takes all remaining width, and
 	/// a last auto-sized column.
 	/// </summary>
-	public class TopBarPanel : Grid {
+	public class TopBarPanel : System.Windows.Controls.Grid {
 		public TopBarPanel() {
 			ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0, GridUnitType.Auto) });
 			ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0, GridUnitType.Auto) });

@@ -6,7 +6,6 @@ namespace DevExpress.Xpf.Dialogs {
     using DevExpress.Dialogs.Core;
     using DevExpress.Mvvm.Native;
     using System.Windows.Forms;
-    using DevExpress.Dialogs.Core.Helpers;
     using DevExpress.Dialogs.Core.Base.Helpers;
     using DevExpress.Dialogs.Core.Localization;
     using System.Windows;

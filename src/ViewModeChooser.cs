@@ -1,6 +1,7 @@
 using DevExpress.Dialogs.Core;
 using DevExpress.Dialogs.Core.Native;
 using DevExpress.Dialogs.Core.View;
+using DevExpress.Mvvm.Native;
 using DevExpress.Mvvm.UI.Native;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
