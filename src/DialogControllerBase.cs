@@ -18,6 +18,7 @@ namespace DevExpress.Xpf.Dialogs {
             DialogResult = dialogResult;
         }
     }
+    delegate void DialogClosedEventHandler(object sender, DialogClosedEventArgs e);
 
     abstract class DialogControllerBase {
         #region help

@@ -7,6 +7,9 @@ using System.Windows.Markup;
 using DevExpress.Dialogs.Core;
 
 namespace DevExpress.Xpf.Dialogs {
+	interface IDialogViewSelector {
+		DataViewBase SelectView(ViewMode mode);
+	}
 	/// <summary>
 	/// Used in XAML as a markup extension that returns itself. It keeps one details view and one
 	/// card view for its whole lifetime and only swaps their styles.
