@@ -49,6 +49,7 @@ namespace DevExpress.Mvvm.UI {
 	public abstract class FileDialogServiceBase {
 		protected FileDialogServiceBase() {
 			Filter = string.Empty;
+			Title = string.Empty;
 			FilterIndex = 1;
 		}
 		/// <summary>
