@@ -72,7 +72,7 @@ namespace DevExpress.Xpf.Dialogs {
                 // The public index is kept and mapped onto the new filter count, so an index set
                 // earlier is re-applied to the new list.
                 DialogController.Filters = ItemsHelper.ParseFilterString(filter, SupportMultiDottedExtensions, AutoUpdateFilterDescription);
-                DialogController.FilterIndex = ItemsHelper.ConvertToSelectedFilterIndex(DialogController.Filters.Length, FilterIndex);
+                DialogController.FilterIndex = ItemsHelper.ConvertToSelectedFilterIndex(DialogController.Filters.Length, filterIndex);
             }
         }
         public int FilterIndex {
@@ -165,6 +165,8 @@ namespace DevExpress.Xpf.Dialogs {
             SupportMultiDottedExtensions = false;
             ShowHelp = false;
             AutoUpdateFilterDescription = true;
+            filter = null;
+            filterIndex = 1;
             Filter = string.Empty;
             AutoUpgradeEnabled = true;
         }
