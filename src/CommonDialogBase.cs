@@ -280,8 +280,8 @@ namespace DevExpress.Xpf.Dialogs {
         }
 
         /// <summary>
-        /// Classic dialog used on pre-Vista systems; it copies the current settings and discards
-        /// its own state afterwards.
+        /// Classic dialog used on pre-Vista systems; it copies the current settings in and, after OK,
+        /// the picked folder back.
         /// </summary>
         protected override bool ShowCommonDialog(IntPtr hwndOwner) {
             var dialog = new System.Windows.Forms.FolderBrowserDialog() {
@@ -290,7 +290,10 @@ namespace DevExpress.Xpf.Dialogs {
                 RootFolder = this.RootFolder,
                 SelectedPath = this.SelectedPath
             };
-            return dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult();
+            if(!dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult())
+                return false;
+            SelectedPath = dialog.SelectedPath;
+            return true;
         }
 
         #region IFolderBrowserDialog
@@ -335,7 +338,7 @@ namespace DevExpress.Xpf.Dialogs {
         }
 
         /// <summary>
-        /// Settings are copied one way into the Windows Forms dialog; results chosen there are not
+        /// Settings are copied into the Windows Forms dialog; after OK, the results chosen there are
         /// copied back into this object.
         /// </summary>
         protected override bool ShowCommonDialog(IntPtr hwndOwner) {
@@ -359,7 +362,13 @@ namespace DevExpress.Xpf.Dialogs {
                 ReadOnlyChecked       = this.ReadOnlyChecked,
                 ShowReadOnly          = this.ShowReadOnly,
             };
-            return dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult();
+            if(!dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult())
+                return false;
+            FileNames = dialog.FileNames;
+            FileName = dialog.FileName;
+            FilterIndex = dialog.FilterIndex;
+            ReadOnlyChecked = dialog.ReadOnlyChecked;
+            return true;
         }
     }
 }

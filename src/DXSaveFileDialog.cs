@@ -51,7 +51,12 @@ namespace DevExpress.Xpf.Dialogs {
 				OverwritePrompt = OverwritePrompt,
 			};
 			// Win32Window wraps the handle so the system dialog is modal to that owner window.
-			return PlatformHelper.ConvertFromDialogResult(commonDialog.ShowDialog(new Win32Window(hwndOwner)));
+			if(!PlatformHelper.ConvertFromDialogResult(commonDialog.ShowDialog(new Win32Window(hwndOwner))))
+				return false;
+			FileNames = commonDialog.FileNames;
+			FileName = commonDialog.FileName;
+			FilterIndex = commonDialog.FilterIndex;
+			return true;
 		}
 	}
 }
