@@ -78,6 +78,9 @@ namespace DevExpress.Dialogs.Core.Native {
 			var position = i + (double)(IconSizes[i] - iconSize) / (IconSizes[i] - IconSizes[i + 1]);
 			return Maximum - position * Step;
 		}
+		internal static int GetViewModeIconSize(ViewMode mode) {
+			return IconSizes[Array.IndexOf(Modes, mode)];
+		}
 		public static ViewMode ToggleViewMode(ViewMode mode) {
 			return Modes[(Array.IndexOf(Modes, mode) + 1) % Modes.Length];
 		}
@@ -110,6 +113,7 @@ namespace DevExpress.Dialogs.Core {
 				if(mode == value)
 					return;
 				mode = value;
+				IconSize = Native.ViewModeChooserHelper.GetViewModeIconSize(value);
 				ViewModeChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}
