@@ -137,14 +137,22 @@ namespace DevExpress.Dialogs.Core.Items {
 			}
 			return result.OrderBy(x => x is ShellFolder ? 0 : 1).ThenBy(x => x.Name, StringComparer.CurrentCultureIgnoreCase).ToList();
 		}
+		/// <summary>
+		/// With load, a child not made yet is looked up on disk alone, so no subfolder list is read that nothing shows.
+		/// </summary>
 		internal ShellFolder FindSubFolder(string name, bool load) {
-			if(load)
-				subFolders.GetCollectionLink();
 			lock(Sync) {
 				ShellItem item;
-				children.TryGetValue(name, out item);
-				return item as ShellFolder;
+				if(children.TryGetValue(name, out item) || !load)
+					return item as ShellFolder;
 			}
+			try {
+				var info = new DirectoryInfo(FullPath).EnumerateDirectories(name).FirstOrDefault(x => ShellPaths.Comparer.Equals(x.Name, name));
+				return info == null ? null : GetChild(info) as ShellFolder;
+			} catch(IOException) {
+			} catch(UnauthorizedAccessException) {
+			}
+			return null;
 		}
 		internal void ChildAdded(FileSystemInfo info) {
 			var item = GetChild(info);
