@@ -307,11 +307,11 @@ namespace DevExpress.Xpf.Dialogs {
             calculationInfo = info;
             calculationInfo.Do(x => {
                 // The continuation may run on a worker thread, so the grid update is marshalled
-                // back to the UI thread. Cancelled or faulted loads are dropped without touching
-                // ItemsSource.
+                // back to the UI thread. Cancelled or faulted loads, and loads that a newer one has
+                // replaced meanwhile, are dropped without touching ItemsSource.
                 x.CalculationTask.ContinueWith(task => {
                     Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() => {
-                        if(task.Status != System.Threading.Tasks.TaskStatus.RanToCompletion) return;
+                        if(task.Status != System.Threading.Tasks.TaskStatus.RanToCompletion || calculationInfo != x) return;
                         UpdateItemsSource(task.Result);
                         // Collection events are wired only once items exist. The old items info
                         // was unsubscribed when CurrentItemsInfo changed, so each folder is
