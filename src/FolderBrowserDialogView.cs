@@ -144,7 +144,7 @@ namespace DevExpress.Xpf.Dialogs
         {
             // The button is enabled only while the current folder allows creating a subfolder, and
             // this is re-evaluated on each navigation.
-            NewFolder.IsEnabled = DialogController.ShellModel.NavigationController.CurrentFolder.CanCreateNewFolder;
+            NewFolder.Do(x => x.IsEnabled = DialogController.ShellModel.NavigationController.CurrentFolder.CanCreateNewFolder);
         }
         #endregion
 
@@ -158,8 +158,8 @@ namespace DevExpress.Xpf.Dialogs
             // Clearing the controller runs OnDialogControllerChanged, which detaches
             // CurrentFolderChanged from the model.
             DialogController = null;
-            FoldersViewer.Dispose();
-            ButtonsPanel.Dispose();
+            FoldersViewer.Do(x => x.Dispose());
+            ButtonsPanel.Do(x => x.Dispose());
         }
     }
 }
