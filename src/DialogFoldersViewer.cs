@@ -209,7 +209,7 @@ namespace DevExpress.Xpf.Dialogs {
 		/// folder of the dialog.
 		/// </summary>
 		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e) {
-			base.OnMouseLeftButtonUp(e);
+			base.OnMouseLeftButtonDown(e);
 			var folder = GetShellObjectFromScreenPoint(PointToScreen(e.GetPosition(this)));
 			if(folder == null) {
 				return;
