@@ -49,9 +49,7 @@ namespace DevExpress.Xpf.Dialogs {
 			SubscribeEvents();
 			InitializeFilter();
 			UpdateFileName();
-			// Throws if the template has no PART_FileNameBox that is a TextEdit, since the null
-			// check in SubscribeEvents does not cover this call.
-			FileNameBox.Focus();
+			FileNameBox.Do(x => x.Focus());
 		}
 		void SubscribeEvents() {
 			FileTypesBox.Do(x => {
