@@ -76,6 +76,9 @@ namespace DevExpress.Xpf.Dialogs {
 			BackwardButton.Do(x => x.ItemClick -= Backward);
 			ForwardButton.Do(x => x.ItemClick -= Forward);
 			UpButton.Do(x => x.ItemClick -= Up);
+			RecentLocationsButton.Do(x => x.ItemClick -= OnRecentLocationButtonClicked);
+			MakeNewFolderButton.Do(x => x.ItemClick -= MakeNewFolder);
+			HelpButton.Do(x => x.ItemClick -= RequestHelp);
 		}
 		/// <summary>
 		/// Moves the CurrentFolderChanged handler to the new shell model and refreshes all button
