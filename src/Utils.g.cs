@@ -131,7 +131,7 @@ namespace DevExpress.Xpf.Dialogs {
         internal override void ResetProperties() {
             base.ResetProperties();
             CheckFileExists = true;
-            Multiselect = true;
+            Multiselect = false;
         }
 
         internal override string GetAcceptButtonName() {
@@ -154,7 +154,7 @@ namespace DevExpress.Xpf.Dialogs {
         internal override IViewTargetBehavior CreateTargetBehavior() {
             return new SaveFileDialogViewTargetBehavior() {
                 MessagesProviderGetter = () => Handle,
-                DialogCaption = DialogsLocalizer.GetString(DevExpress.Dialogs.Core.Localization.DialogsStringId.FileDialogs_Open),
+                DialogCaption = DialogsLocalizer.GetString(DevExpress.Dialogs.Core.Localization.DialogsStringId.FileDialogs_Save),
                 CheckPathExists = this.CheckPathExists,
                 CheckFileExists = this.CheckFileExists,
                 AddExtension = this.AddExtension,

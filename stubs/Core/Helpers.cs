@@ -137,13 +137,14 @@ namespace DevExpress.Dialogs.Core.Base.Helpers {
 
 namespace DevExpress.Dialogs.Core.Localization {
 	public enum DialogsStringId {
-		FileDialogs_Open, FileDialogSelectMenuItem, Collapse, Expand, Rename, NewFolder, ErrorCaption,
+		FileDialogs_Open, FileDialogs_Save, FileDialogSelectMenuItem, Collapse, Expand, Rename, NewFolder, ErrorCaption,
 		InvalidFileName, PathNotFound, FileNotFound, OverwritePrompt, CreatePrompt, ItemExists
 	}
 
 	public static class DialogsLocalizer {
 		static readonly Dictionary<DialogsStringId, string> strings = new Dictionary<DialogsStringId, string> {
 			{ DialogsStringId.FileDialogs_Open, "Open" },
+			{ DialogsStringId.FileDialogs_Save, "Save" },
 			{ DialogsStringId.FileDialogSelectMenuItem, "Select" },
 			{ DialogsStringId.Collapse, "Collapse" },
 			{ DialogsStringId.Expand, "Expand" },
