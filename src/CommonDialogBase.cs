@@ -290,10 +290,12 @@ namespace DevExpress.Xpf.Dialogs {
                 RootFolder = this.RootFolder,
                 SelectedPath = this.SelectedPath
             };
-            if(!dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult())
-                return false;
-            SelectedPath = dialog.SelectedPath;
-            return true;
+            using(dialog) {
+                if(!dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult())
+                    return false;
+                SelectedPath = dialog.SelectedPath;
+                return true;
+            }
         }
 
         #region IFolderBrowserDialog
@@ -362,13 +364,15 @@ namespace DevExpress.Xpf.Dialogs {
                 ReadOnlyChecked       = this.ReadOnlyChecked,
                 ShowReadOnly          = this.ShowReadOnly,
             };
-            if(!dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult())
-                return false;
-            FileNames = dialog.FileNames;
-            FileName = dialog.FileName;
-            FilterIndex = dialog.FilterIndex;
-            ReadOnlyChecked = dialog.ReadOnlyChecked;
-            return true;
+            using(dialog) {
+                if(!dialog.ShowDialog(new Win32Window(hwndOwner)).ConvertFromDialogResult())
+                    return false;
+                FileNames = dialog.FileNames;
+                FileName = dialog.FileName;
+                FilterIndex = dialog.FilterIndex;
+                ReadOnlyChecked = dialog.ReadOnlyChecked;
+                return true;
+            }
         }
     }
 }

@@ -50,13 +50,15 @@ namespace DevExpress.Xpf.Dialogs {
 				CreatePrompt = CreatePrompt,
 				OverwritePrompt = OverwritePrompt,
 			};
-			// Win32Window wraps the handle so the system dialog is modal to that owner window.
-			if(!PlatformHelper.ConvertFromDialogResult(commonDialog.ShowDialog(new Win32Window(hwndOwner))))
-				return false;
-			FileNames = commonDialog.FileNames;
-			FileName = commonDialog.FileName;
-			FilterIndex = commonDialog.FilterIndex;
-			return true;
+			using(commonDialog) {
+				// Win32Window wraps the handle so the system dialog is modal to that owner window.
+				if(!PlatformHelper.ConvertFromDialogResult(commonDialog.ShowDialog(new Win32Window(hwndOwner))))
+					return false;
+				FileNames = commonDialog.FileNames;
+				FileName = commonDialog.FileName;
+				FilterIndex = commonDialog.FilterIndex;
+				return true;
+			}
 		}
 	}
 }
