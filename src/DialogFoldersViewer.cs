@@ -106,7 +106,7 @@ namespace DevExpress.Xpf.Dialogs {
 			oldValue.Do(x => UnsubscribeDialogControllerEvents(x));
 			DialogController.Do(x => {
 				SubscribeDialogControllerEvents(x);
-				UndateComponentsViaHandle();
+				UpdateComponentsViaHandle();
 			});
 			ShellModel.Do(model => UpdateNodes());
 		}
@@ -117,13 +117,13 @@ namespace DevExpress.Xpf.Dialogs {
 			dialogController.Do(x => x.HandleChanged -= OnHandleChanged);
 		}
 		void OnHandleChanged(object sender, EventArgs e) {
-			UndateComponentsViaHandle();
+			UpdateComponentsViaHandle();
 		}
 		/// <summary>
 		/// Drag and drop and the context menu are both built around the controller's Handle. They
 		/// are disposed and recreated whenever the handle changes, so neither keeps a stale handle.
 		/// </summary>
-		void UndateComponentsViaHandle() {
+		void UpdateComponentsViaHandle() {
 			DisposeDragDrop();
 			DisposeContextMenu();
 			InitializeDragDrop();

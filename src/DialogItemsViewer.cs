@@ -115,7 +115,7 @@ namespace DevExpress.Xpf.Dialogs {
             });
             DialogController.Do(x => {
                 SubscribeDialogControllerEvents(x);
-                UndateComponentsViaHandle();
+                UpdateComponentsViaHandle();
             });
             ShellModel.Do(model => {
                 SubscribeShellModelEvents(model);
@@ -153,13 +153,13 @@ namespace DevExpress.Xpf.Dialogs {
         }
 
         void OnHandleChanged(object sender, EventArgs e) {
-            UndateComponentsViaHandle();
+            UpdateComponentsViaHandle();
         }
         /// <summary>
         /// Drag-drop and the context menu are bound to the native window handle, so both are torn
         /// down and recreated whenever the handle changes.
         /// </summary>
-        void UndateComponentsViaHandle() {
+        void UpdateComponentsViaHandle() {
             DisposeDragDrop();
             DisposeContextMenu();
             InitializeDragDrop();
@@ -169,7 +169,7 @@ namespace DevExpress.Xpf.Dialogs {
             InitializeProperties();
             UpdateNativeIconSize();
             UpdateView();
-            UpdateCurrenItemInfo();
+            UpdateCurrentItemsInfo();
         }
 
         void OnViewSelectorChanged(IDialogViewSelector oldValue) {
@@ -340,9 +340,9 @@ namespace DevExpress.Xpf.Dialogs {
         }
 
         void OnCurrentFolderChanged(object sender, EventArgs e) {
-            UpdateCurrenItemInfo();
+            UpdateCurrentItemsInfo();
         }
-        void UpdateCurrenItemInfo() {
+        void UpdateCurrentItemsInfo() {
             CurrentItemsInfo = ShellModel.With(model => model.NavigationController.CurrentFolder.With(x => x.AllItemsInfo));
         }
 

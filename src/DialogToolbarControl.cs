@@ -60,11 +60,11 @@ namespace DevExpress.Xpf.Dialogs {
 			HelpButton = GetTemplateChild(PART_HelpButton) as BarButtonItem;
 			ViewModeChooser = GetTemplateChild(PART_ViewModeChooser) as ViewModeChooser;
 			// Any part missing from the template stays null and is skipped by the Do calls.
-			SubscribeEventss();
+			SubscribeEvents();
 			UpdateNavigationState();
 			UpdateRecentLocations();
 		}
-		void SubscribeEventss() {
+		void SubscribeEvents() {
 			BackwardButton.Do(x => x.ItemClick += Backward);
 			ForwardButton.Do(x => x.ItemClick += Forward);
 			UpButton.Do(x => x.ItemClick += Up);
@@ -143,14 +143,14 @@ namespace DevExpress.Xpf.Dialogs {
 			}
 			// Old items are unhooked before clearing so discarded buttons do not keep handlers
 			// attached.
-			RecentLocationsButton.Items.ForEach(x => ((BarButtonItem)x).ItemClick -= UpdateResentLocationInfo);
+			RecentLocationsButton.Items.ForEach(x => ((BarButtonItem)x).ItemClick -= UpdateRecentLocationInfo);
 			RecentLocationsButton.Items.Clear();
 			ShellModel.NavigationController.RecentLocations.ForEach(x => {
 				BarButtonItem button = new BarButtonItem() {
 					DataContext = x,
 					Content = x.ShellFolder.DisplayText
 				};
-				button.ItemClick += UpdateResentLocationInfo;
+				button.ItemClick += UpdateRecentLocationInfo;
 				// Each button is placed at its location's Index rather than appended, so the list
 				// order follows Index, not enumeration order.
 				RecentLocationsButton.Items.Insert(x.Index, button);
@@ -159,7 +159,7 @@ namespace DevExpress.Xpf.Dialogs {
 		/// <summary>
 		/// The clicked button's DataContext carries the RecentLocationInfo it was built from.
 		/// </summary>
-		void UpdateResentLocationInfo(object sender, ItemClickEventArgs e) {
+		void UpdateRecentLocationInfo(object sender, ItemClickEventArgs e) {
 			ShellModel.Do(x => x.NavigationController.SetRecentLocationInfo(e.Item.DataContext as RecentLocationInfo));
 		}
 		void UpdateCanMakeNewFolder() {

@@ -42,13 +42,13 @@ namespace DevExpress.Xpf.Dialogs {
 			BottomBar = GetTemplateChild(PART_BottomBar) as DialogBottomBarControl;
 			// Filters are applied on every template apply because the viewer parts are replaced
 			// each time.
-			UpdateDefaltFilters();
+			UpdateDefaultFilters();
 		}
 		/// <summary>
 		/// Both viewers share one array holding the hidden-folder and special-folder filters, so
 		/// they hide the same entries.
 		/// </summary>
-		void UpdateDefaltFilters() {
+		void UpdateDefaultFilters() {
 			var filters = new IFilterInfo[] { HiddenFoldersFilter.Filter, SpecialFoldersFilter.Filter };
 			ItemsViewer.Filters = filters;
 			FoldersViewer.Filters = filters;
