@@ -32,8 +32,8 @@ namespace DevExpress.Xpf.Dialogs {
         AsyncCalculationInfo<ISupportDisposeItemsCollection<IShellObject>> calculationInfo;
         DragDropHelper dragDropHelper;
         ContextMenuProvider contextMenuProvider;
-        IList selectedItems;
-        MultiSelectMode mode;
+        IList savedSelectedItems;
+        MultiSelectMode savedSelectionMode;
 
         static DialogItemsViewer() {
             DependencyPropertyRegistrator<DialogItemsViewer>.New().Register(x => x.DialogViewSelector, out DialogViewSelectorProperty, default(IDialogViewSelector),
@@ -194,7 +194,7 @@ namespace DevExpress.Xpf.Dialogs {
         /// </summary>
         void UpdateEditingColumnSetting() {
             var mode = ShellModel.Return(x => x.ViewController.Mode, () => ViewMode.DetailsView);
-            if(mode == ViewMode.DetailsView || mode == ViewMode.ListView || mode == ViewMode.DisplayingChild_SmallView) {
+            if(mode == ViewMode.DetailsView || mode == ViewMode.ListView || mode == ViewMode.SmallIconsView) {
                 editingColumn.EditSettings.HorizontalContentAlignment = DevExpress.Xpf.Editors.Settings.EditSettingsHorizontalAlignment.Left;
                 (editingColumn.EditSettings as DevExpress.Xpf.Editors.Settings.TextEditSettings).Do(x => x.TextWrapping = TextWrapping.Wrap);
             } else {
@@ -325,9 +325,9 @@ namespace DevExpress.Xpf.Dialogs {
         /// Cancels the pending load and disposes the previous item collection. Either argument may
         /// be null, for example on the first load or after a failed load.
         /// </summary>
-        void DisposeDataSource(object oldSourceSource, AsyncCalculationInfo<ISupportDisposeItemsCollection<IShellObject>> oldCalculationInfo) {
+        void DisposeDataSource(object oldSource, AsyncCalculationInfo<ISupportDisposeItemsCollection<IShellObject>> oldCalculationInfo) {
             oldCalculationInfo.Do(x => x.CancelCalculation());
-            (oldSourceSource as ISupportDisposeItemsCollection<IShellObject>).Do(x => x.Dispose());
+            (oldSource as ISupportDisposeItemsCollection<IShellObject>).Do(x => x.Dispose());
         }
         void UpdateItemsSource(ISupportDisposeItemsCollection<IShellObject> itemsSource) {
             BeginDataUpdate();
@@ -382,16 +382,16 @@ namespace DevExpress.Xpf.Dialogs {
         /// do not change focus or open the item menu.
         /// </summary>
         ContextMenuHitInfo GetShellObjectFromScreenPoint(System.Windows.Point point) {
-            var point2 = PointFromScreen(point);
+            var localPoint = PointFromScreen(point);
             var rowHandle = -1;
             bool inViewArea = true;
             if(View is CardView) {
                 var view = View as CardView;
-                rowHandle = view.CalcHitInfo(point2).RowHandle;
+                rowHandle = view.CalcHitInfo(localPoint).RowHandle;
             }
             if(View is TreeListView) {
                 var view = View as TreeListView;
-                var hit = view.CalcHitInfo(point2);
+                var hit = view.CalcHitInfo(localPoint);
                 rowHandle = hit.RowHandle;
                 inViewArea = !hit.InColumnPanel;
             }
@@ -483,8 +483,8 @@ namespace DevExpress.Xpf.Dialogs {
         void EnableRename() {
             View.AllowEditing = true;
             View.ShowFocusedRectangle = true;
-            mode = SelectionMode;
-            selectedItems = SelectedItems.Cast<object>().ToList();
+            savedSelectionMode = SelectionMode;
+            savedSelectedItems = SelectedItems.Cast<object>().ToList();
             UpdateNavigationStyle(GridViewNavigationStyle.Cell, MultiSelectMode.None);
         }
         void Rename() {
@@ -493,8 +493,8 @@ namespace DevExpress.Xpf.Dialogs {
         void DisableRename() {
             View.AllowEditing = false;
             View.ShowFocusedRectangle = false;
-            UpdateNavigationStyle(GridViewNavigationStyle.Row, mode);
-            SelectedItems = selectedItems;
+            UpdateNavigationStyle(GridViewNavigationStyle.Row, savedSelectionMode);
+            SelectedItems = savedSelectedItems;
         }
         void CancelRename() {
             View.CloseEditor();

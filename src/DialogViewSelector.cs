@@ -53,7 +53,7 @@ namespace DevExpress.Xpf.Dialogs {
 				case ViewMode.ContentView:
 					newStyle = ContentViewStyle;
 					break;
-				case ViewMode.DisplayingChild_SmallView:
+				case ViewMode.SmallIconsView:
 					newStyle = SmallIconViewStyle;
 					break;
 				case ViewMode.MediumIconsView:

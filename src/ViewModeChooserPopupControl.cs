@@ -163,7 +163,7 @@ namespace DevExpress.Xpf.Dialogs
                 x.ViewController.Mode = newViewMode;
                 x.ViewController.IconSize = newIconSize;
 
-                if (newViewMode != ViewHelper.GetIcon_IconModeBySize(newIconSize))
+                if (newViewMode != ViewHelper.GetIconModeBySize(newIconSize))
                     x.ViewController.IconSize = newIconSize;
             });
         }

@@ -9,7 +9,7 @@ using DevExpress.Dialogs.Core.View.Behaviors;
 
 namespace DevExpress.Dialogs.Core.View {
 	public enum ViewMode {
-		DetailsView, ListView, DisplayingChild_SmallView, MediumIconsView, LargeIconsView, ExtraLargeIconsView, TilesView, ContentView
+		DetailsView, ListView, SmallIconsView, MediumIconsView, LargeIconsView, ExtraLargeIconsView, TilesView, ContentView
 	}
 
 	public enum ShellMouseButton { Left, Middle, Right, XButton1, XButton2 }
@@ -18,14 +18,14 @@ namespace DevExpress.Dialogs.Core.View {
 		/// <summary>
 		/// The icon mode an icon size belongs to.
 		/// </summary>
-		public static ViewMode GetIcon_IconModeBySize(int iconSize) {
+		public static ViewMode GetIconModeBySize(int iconSize) {
 			if(iconSize >= 176)
 				return ViewMode.ExtraLargeIconsView;
 			if(iconSize >= 72)
 				return ViewMode.LargeIconsView;
 			if(iconSize >= 32)
 				return ViewMode.MediumIconsView;
-			return ViewMode.DisplayingChild_SmallView;
+			return ViewMode.SmallIconsView;
 		}
 	}
 }
@@ -37,7 +37,7 @@ namespace DevExpress.Dialogs.Core.Native {
 	/// </summary>
 	public class ViewModeChooserHelper {
 		static readonly ViewMode[] Modes = {
-			ViewMode.ExtraLargeIconsView, ViewMode.LargeIconsView, ViewMode.MediumIconsView, ViewMode.DisplayingChild_SmallView,
+			ViewMode.ExtraLargeIconsView, ViewMode.LargeIconsView, ViewMode.MediumIconsView, ViewMode.SmallIconsView,
 			ViewMode.ListView, ViewMode.DetailsView, ViewMode.TilesView, ViewMode.ContentView
 		};
 		static readonly int[] IconSizes = { 256, 96, 48, 16, 16, 16, 48, 32 };
@@ -56,7 +56,7 @@ namespace DevExpress.Dialogs.Core.Native {
 		}
 		public ViewMode GetTickValueViewMode(double tickValue) {
 			if(Step > 0 && tickValue > GetViewModeTickValue(ViewMode.MediumIconsView))
-				return ViewHelper.GetIcon_IconModeBySize(GetTickValueIconSize(tickValue));
+				return ViewHelper.GetIconModeBySize(GetTickValueIconSize(tickValue));
 			return Modes[TickIndex(tickValue)];
 		}
 		public int GetTickValueIconSize(double tickValue) {
