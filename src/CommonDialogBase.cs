@@ -215,7 +215,7 @@ namespace DevExpress.Xpf.Dialogs {
         void OnHelpRequested(object sender, CancelEventArgs e) {
             // The CancelEventArgs is passed on, so legacy handlers can still cancel the help link
             // by casting the args.
-            HelpRequest_Legacy.Do(x => HelpRequest_Legacy(this, e));
+            HelpRequest_Legacy.Do(x => x(this, e));
         }
 
         System.Windows.Forms.DialogResult IFileDialog.ShowDialog() {

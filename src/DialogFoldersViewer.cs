@@ -232,8 +232,7 @@ namespace DevExpress.Xpf.Dialogs {
 		}
 		DialogFoldersViewerNode GetNodeFromScreenPoint(Point point) {
 			TreeListViewHitInfo info = View.CalcHitInfo(PointFromScreen(point));
-			DialogFoldersViewerNode node = View.GetNodeByRowHandle(info.RowHandle) as DialogFoldersViewerNode;
-			return node;
+			return View.GetNodeByRowHandle(info.RowHandle) as DialogFoldersViewerNode;
 		}
 		IShellObjectFolder GetShellObjectFromScreenPoint(Point point) {
 			return GetNodeFromScreenPoint(point).With(x => x.Folder);
@@ -253,7 +252,7 @@ namespace DevExpress.Xpf.Dialogs {
 		/// Returns true only for the commands handled here. Any other command is left to the
 		/// default handling.
 		/// </summary>
-		bool DevExpress.Dialogs.Core.ContextMenu.ICommandsProvider.ProcessCommand(ContextMenuCommandEventArgs args) {
+		bool ICommandsProvider.ProcessCommand(ContextMenuCommandEventArgs args) {
 			if (ContextMenuCommandNames.IsCommandsEquals(args.CommandName, ContextMenuCommandNames.RenameCommand)) {
 				ProcessRename();
 				return true;

@@ -15,8 +15,8 @@ namespace DevExpress.Xpf.Dialogs {
 	class DialogSearchControl : SearchControl {
 		public static readonly DependencyProperty DialogControllerProperty;
 		static DialogSearchControl() {
-			var dependencyPropertyRegistrator = DependencyPropertyRegistrator<DialogSearchControl>.New();
-			dependencyPropertyRegistrator.Register(x => x.DialogController, out DialogControllerProperty, (FileDialogController)null, (o, e) => o.OnDialogControllerChanged((FileDialogController)e.OldValue));
+			DependencyPropertyRegistrator<DialogSearchControl>.New()
+				.Register(x => x.DialogController, out DialogControllerProperty, null, (o, e) => o.OnDialogControllerChanged((FileDialogController)e.OldValue));
 		}
 		/// <summary>
 		/// Guards against feedback: while navigation pushes text into SearchText, the resulting

@@ -28,9 +28,9 @@ namespace DevExpress.Xpf.Dialogs {
 
 		public static readonly DependencyProperty DialogControllerProperty;
 		static DialogToolbarControl() {
-			var dependencyPropertyRegistrator = DependencyPropertyRegistrator<DialogToolbarControl>.New();
-			dependencyPropertyRegistrator.Register(x => x.DialogController, out DialogControllerProperty, (FileDialogController)null, (o, e) => o.OnDialogControllerChanged((FileDialogController)e.OldValue));
-			dependencyPropertyRegistrator.OverrideDefaultStyleKey();
+			DependencyPropertyRegistrator<DialogToolbarControl>.New()
+				.Register(x => x.DialogController, out DialogControllerProperty, null, (o, e) => o.OnDialogControllerChanged((FileDialogController)e.OldValue))
+				.OverrideDefaultStyleKey();
 		}
 		public FileDialogController DialogController {
 			get { return (FileDialogController)GetValue(DialogControllerProperty); }
@@ -165,7 +165,7 @@ namespace DevExpress.Xpf.Dialogs {
 		void UpdateCanMakeNewFolder() {
 			if(MakeNewFolderButton == null) { return; }
 			// Without a controller the button is disabled rather than left in its previous state.
-			MakeNewFolderButton.IsEnabled = DevExpress.Mvvm.Native.MayBe.Return(ShellModel, x => x.NavigationController.CurrentFolder.CanCreateNewFolder, () => false);
+			MakeNewFolderButton.IsEnabled = ShellModel.Return(x => x.NavigationController.CurrentFolder.CanCreateNewFolder, () => false);
 		}
 		void MakeNewFolder(object sender, RoutedEventArgs e) {
 			ShellModel.Do(x => x.NavigationController.CurrentFolder.CreateNewFolder());

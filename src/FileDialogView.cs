@@ -18,9 +18,9 @@ namespace DevExpress.Xpf.Dialogs {
 
 		public static readonly DependencyProperty DialogControllerProperty;
 		static FileDialogView() {
-			var dependencyPropertyRegistrator = DependencyPropertyRegistrator<FileDialogView>.New();
-			dependencyPropertyRegistrator.Register(x => x.DialogController, out DialogControllerProperty, (FileDialogController)null);
-			dependencyPropertyRegistrator.OverrideDefaultStyleKey();
+			DependencyPropertyRegistrator<FileDialogView>.New()
+				.Register(x => x.DialogController, out DialogControllerProperty, null)
+				.OverrideDefaultStyleKey();
 		}
 
 		public FileDialogController DialogController {

@@ -70,7 +70,7 @@ namespace DevExpress.Xpf.Dialogs {
         internal virtual IViewTargetBehavior CreateTargetBehavior() {
             return new FileDialogsViewTargetBehaviorBase() {
                 MessagesProviderGetter = () => Handle,
-                DialogCaption = DialogsLocalizer.GetString(DevExpress.Dialogs.Core.Localization.DialogsStringId.FileDialogs_Open),
+                DialogCaption = DialogsLocalizer.GetString(DialogsStringId.FileDialogs_Open),
                 CheckPathExists = this.CheckPathExists,
                 CheckFileExists = this.CheckFileExists,
                 AddExtension = this.AddExtension,
@@ -123,9 +123,9 @@ namespace DevExpress.Xpf.Dialogs {
     sealed class OpenFileDialogController : FileDialogController {
         [DefaultValue(true)]
         public override bool CheckFileExists { get; set; }
-        [System.ComponentModel.Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string SafeFileName { get { return ItemsHelper.RemoveSensitivePathInformation(FileName); } }
-        [System.ComponentModel.Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string[] SafeFileNames { get { return FileNames.Select(x => ItemsHelper.RemoveSensitivePathInformation(x)).ToArray(); } }
 
         internal override void ResetProperties() {
@@ -154,7 +154,7 @@ namespace DevExpress.Xpf.Dialogs {
         internal override IViewTargetBehavior CreateTargetBehavior() {
             return new SaveFileDialogViewTargetBehavior() {
                 MessagesProviderGetter = () => Handle,
-                DialogCaption = DialogsLocalizer.GetString(DevExpress.Dialogs.Core.Localization.DialogsStringId.FileDialogs_Save),
+                DialogCaption = DialogsLocalizer.GetString(DialogsStringId.FileDialogs_Save),
                 CheckPathExists = this.CheckPathExists,
                 CheckFileExists = this.CheckFileExists,
                 AddExtension = this.AddExtension,
